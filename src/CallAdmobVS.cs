@@ -25,6 +25,7 @@ public class CallAdmobVS : MonoBehaviour
 
 	void OnGUI()
 	{
+		hienNut();
 	}
 
 	void hienNut(){

@@ -1065,12 +1065,12 @@ public class GameManager : MonoBehaviour
                 break;
             }
         }
-        // Picks a random power-up id. Random.Range(5, 6) on ints returns 5, so the outer call
-        // returns an id from 1 to 4. The first pickup after ramNho keeps boxID -1, which gives no
-        // effect and a blank name.
+        // Picks a random power-up id. Random.Range(5, 7) on ints returns 5 or 6, so the outer call
+        // returns an id from 1 to 4 or from 1 to 5, and +1 Life (5) is the rarest. The first pickup
+        // after ramNho keeps boxID -1, which gives no effect and a blank name.
         if (!lanDau)
         {
-            boxID = Random.Range(1, Random.Range(5, 6));
+            boxID = Random.Range(1, Random.Range(5, 7));
         }
         else { lanDau = false; }
         returnName(boxID, n);
@@ -1105,13 +1105,12 @@ public class GameManager : MonoBehaviour
         balls[0].setImg(0);
         balls[0].gameObject.SetActive(true);
         user.transform.position = new Vector3(0, 0.5f, -(floorHeight / 2 + 4.5f));
-        // An all-zero quaternion is used here as the bar's reset rotation.
-        user.transform.rotation = new Quaternion(0, 0, 0, 0);
+        user.transform.rotation = Quaternion.identity;
         yield return new WaitForSeconds(1.5F);
         inGame = true;
         Abc[11].SetActive(true);
         balls[0].vanToc = 8f;
-        balls[0].direct = new Vector3(1f, 0f, -Mathf.Tan(Mathf.PI / 2));
+        balls[0].direct = new Vector3(1f, 0f, -Mathf.Tan(Mathf.PI / 2) * cG);
 
 
     }

@@ -267,10 +267,10 @@ public class SaveLoad
     public static PlayerXml createPX(Player p)
     {
         int KatDi=0;
-        // udD stores only the sign of hanChe against 4: 6 gives 1, 3 gives -1, and exactly 4 gives
-        // 0, so the original hanChe value cannot be recovered on load.
-        if (p.hanChe > 4) KatDi = 1;
-        else if (p.hanChe < 4) KatDi = -1;
+        // udD stores the sign of hanChe against the default 6: 9 gives 1, 3 gives -1 and 6 gives 0,
+        // as loadPlayer reads it.
+        if (p.hanChe > 6) KatDi = 1;
+        else if (p.hanChe < 6) KatDi = -1;
  	    return new PlayerXml
         {
             locX=(int)(p.transform.position.x),
