@@ -60,16 +60,23 @@ public class BounceTests : Play
         }
     }
 
+    /// <summary>A box-shaped object with that tag, on the field at (x, -5).</summary>
+    static GameObject Place(string tag, float x)
+    {
+        GameObject placed = new GameObject(tag);
+        placed.tag = tag;
+        placed.transform.position = new Vector3(x, 0.5f, -5f);
+        placed.AddComponent<BoxCollider>();
+        return placed;
+    }
+
     [Fact]
     public void BarUndersideMirrorsTheBallBackDown()
     {
         NewGame();
-        GameObject under = new GameObject("Under");
-        under.tag = "N";
-        under.transform.position = new Vector3(0f, 0.5f, -5f);
+        GameObject under = Place("N", 0f);
         under.transform.rotation = Quaternion.Euler(new Vector3(0f, -26.565f, 0f));
         under.transform.localScale = new Vector3(4f, 0.5f, 0.5f);
-        under.AddComponent<BoxCollider>();
         Aim(0f, -7f, 0f, 1f);
         Commands.Wait(0.3f);
         AssertHeading(0.8f, -0.6f, Ball.direct);
@@ -80,10 +87,7 @@ public class BounceTests : Play
     public void DaTriggerServesTheBallAgainWithoutCostingALife()
     {
         NewGame();
-        GameObject extra = new GameObject("Extra");
-        extra.tag = "DA";
-        extra.transform.position = new Vector3(6f, 0.5f, -5f);
-        extra.AddComponent<BoxCollider>().isTrigger = true;
+        Place("DA", 6f).GetComponent<BoxCollider>().isTrigger = true;
         Aim(6f, -3f, 0f, -1f);
         Commands.Wait(0.5f);
         Assert.Equal(4, game.life);

@@ -73,13 +73,19 @@ public class GameTests : Play
         Assert.Contains("brick", Host.sounds);
     }
 
+    /// <summary>Breaks every brick of that colour but one, and sends the ball at the last.</summary>
+    void LeaveOneBrickInTheBallsWay(int colour)
+    {
+        NewGame();
+        foreach (gach g in Bricks(colour).Skip(1)) game.xoaGach(g);
+        gach last = Bricks(colour).Single();
+        Aim(last.transform.position.x, last.transform.position.z - 2f, 0f, 1f);
+    }
+
     [Fact]
     public void LastMissionBrickLevelsUp()
     {
-        NewGame();
-        foreach (gach g in Bricks(0).Skip(1)) game.xoaGach(g);
-        gach last = Bricks(0).Single();
-        Aim(last.transform.position.x, last.transform.position.z - 2f, 0f, 1f);
+        LeaveOneBrickInTheBallsWay(0);
         Commands.Wait(0.5f);
         Assert.Equal(new[] { "Level Up", "<color=#fffff> Bonus: 240</color>" }, Boxes().Skip(1));
         Commands.Wait(3f);
@@ -98,10 +104,7 @@ public class GameTests : Play
     [Fact]
     public void LastBrickOfAnotherColourReplaysTheStage()
     {
-        NewGame();
-        foreach (gach g in Bricks(2).Skip(1)) game.xoaGach(g);
-        gach last = Bricks(2).Single();
-        Aim(last.transform.position.x, last.transform.position.z - 2f, 0f, 1f);
+        LeaveOneBrickInTheBallsWay(2);
         Commands.Wait(2.5f);
         Assert.Equal(0, game.stage);
         Assert.Equal(2, game.life);

@@ -19,7 +19,7 @@ namespace UnityEngine
 
     public enum KeyCode { Escape = 27, F1 = 282 }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended }
 
     public struct Touch
     {
@@ -34,7 +34,7 @@ namespace UnityEngine
         public static Touch[] touches { get { return Host.touches.ToArray(); } }
     }
 
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4 }
+    public enum ScreenOrientation { Portrait = 1 }
 
     public static class Screen
     {
@@ -101,7 +101,6 @@ namespace UnityEngine
     {
         public string name;
         public int fontSize;
-        public GUIStyle() { }
         public GUIStyle(string name) { this.name = name; }
     }
 
