@@ -22,6 +22,8 @@ namespace UnityEngine
             Dictionary<object, object> map = new Dictionary<object, object>();
             GameObject copy = CloneTree(source, map);
             copy.name = source.name + "(Clone)";
+            copy.transform.position = source.transform.position;
+            copy.transform.rotation = source.transform.rotation;
             foreach (KeyValuePair<object, object> pair in map.ToList())
             {
                 if (pair.Key is Component c && !(c is Transform)) CopyFields(c, (Component)pair.Value, map);
@@ -161,11 +163,7 @@ namespace UnityEngine
         {
             T c = new T();
             Attach(c);
-            if (c is MonoBehaviour b && activeInHierarchy)
-            {
-                b.awake = true;
-                b.Send("Awake");
-            }
+            Awaken();
             return c;
         }
 
