@@ -74,7 +74,7 @@ namespace UnityEngine
             time += Time.deltaTime;
 
             Physics();
-            foreach (MonoBehaviour b in Live())
+            foreach (MonoBehaviour b in behaviours.ToList())
             {
                 if (!b.started && b.gameObject.activeInHierarchy)
                 {
@@ -82,7 +82,7 @@ namespace UnityEngine
                     b.Send("Start");
                 }
             }
-            foreach (MonoBehaviour b in Live()) if (b.started && b.gameObject.activeInHierarchy) b.Send("Update");
+            SendToStarted("Update");
             foreach (Routine r in routines.ToList())
             {
                 if (routines.Contains(r) && r.wakeAt <= time + 1e-9)
@@ -92,7 +92,7 @@ namespace UnityEngine
                 }
             }
             drawn.Clear();
-            foreach (MonoBehaviour b in Live()) if (b.started && b.gameObject.activeInHierarchy) b.Send("OnGUI");
+            SendToStarted("OnGUI");
             click = null;
 
             foreach (GameObject g in destroyQueue.ToList())
@@ -106,7 +106,11 @@ namespace UnityEngine
             StopInactive();
         }
 
-        static List<MonoBehaviour> Live() { return behaviours.Where(b => !b.gameObject.destroyed).ToList(); }
+        /// <summary>Sends the message to every started behaviour on an active object, in the order they were made.</summary>
+        static void SendToStarted(string message)
+        {
+            foreach (MonoBehaviour b in behaviours.ToList()) if (b.started && b.gameObject.activeInHierarchy) b.Send(message);
+        }
 
         /// <summary>Runs a routine up to its next yield; WaitForSeconds puts it to sleep on game time.</summary>
         internal static void Resume(Routine r)
