@@ -84,6 +84,18 @@ public class BounceTests : Play
     }
 
     [Fact]
+    public void BallThatMeetsTheBarAndASideWallInOneFrameStaysInTheField()
+    {
+        NewGame();
+        Commands.Drag(-8f, -19.24f, -4f, -19.24f);
+        // The next step takes the ball into both the bar's top face and the left wall's inner face.
+        Aim(-7.5f, -18.55f, -0.87f, -0.5f);
+        Commands.Wait(3f);
+        Assert.InRange(Ball.transform.position.x, -8f, 8f);
+        Assert.InRange(Ball.transform.position.z, -15f, 11f);
+    }
+
+    [Fact]
     public void DaTriggerServesTheBallAgainWithoutCostingALife()
     {
         NewGame();

@@ -143,8 +143,9 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Every active sphere against every other active collider; the pairs that newly touch go to
-        /// the scripts on both objects.
+        /// Every active sphere against every other active collider. A ball (a solid sphere) is moved
+        /// out of a solid box it overlaps. A pair that starts to overlap goes to the scripts on both
+        /// objects, and stays in contact while the two are within a hundredth of a unit of touching.
         /// </summary>
         static void Physics()
         {
@@ -157,9 +158,13 @@ namespace UnityEngine
                 for (int k = 0; k < live.Count; k++)
                 {
                     Collider c = live[k];
-                    if (k == i || (c is SphereCollider && k < i) || c.gameObject == s.gameObject || !Touches(s, c)) continue;
+                    if (k == i || (c is SphereCollider && k < i) || c.gameObject == s.gameObject) continue;
+                    float gap = Gap(s, c);
+                    bool held = touching.Contains((s, c));
+                    if (gap < 0f && !s.isTrigger && c is BoxCollider box && !box.isTrigger) PushOut(s, box);
+                    if (held ? gap >= 0.01f : gap >= 0f) continue;
                     now.Add((s, c));
-                    if (!touching.Contains((s, c))) fresh.Add((s, c));
+                    if (!held) fresh.Add((s, c));
                 }
             }
             touching = now;
@@ -177,17 +182,42 @@ namespace UnityEngine
             foreach (MonoBehaviour b in target.components.OfType<MonoBehaviour>().ToList()) b.Send(message, arg);
         }
 
-        static bool Touches(SphereCollider s, Collider c)
+        /// <summary>The distance between the two surfaces; below zero they overlap.</summary>
+        static float Gap(SphereCollider s, Collider c)
+        {
+            Vector3 p = s.transform.position;
+            if (c is SphereCollider o) return Vector3.Distance(p, o.transform.position) - Radius(s) - Radius(o);
+            Vector3 d = Local((BoxCollider)c, p, out Vector3 half);
+            return Vector3.Distance(d, Nearest(d, half)) - Radius(s);
+        }
+
+        /// <summary>The point in the box's own unscaled frame, and the box's half size in that frame.</summary>
+        static Vector3 Local(BoxCollider box, Vector3 p, out Vector3 half)
+        {
+            Vector3 h = Vector3.Scale(box.size, box.transform.lossyScale) / 2f;
+            half = new Vector3(Math.Abs(h.x), Math.Abs(h.y), Math.Abs(h.z));
+            return Quaternion.Inverse(box.transform.rotation) * (p - box.transform.position);
+        }
+
+        static Vector3 Nearest(Vector3 d, Vector3 half)
+        {
+            return new Vector3(Math.Clamp(d.x, -half.x, half.x), Math.Clamp(d.y, -half.y, half.y), Math.Clamp(d.z, -half.z, half.z));
+        }
+
+        /// <summary>
+        /// Moves the sphere the shortest way out until it touches the box. A centre inside the box
+        /// leaves through the nearer of the side faces, so the ball keeps to the flat field.
+        /// </summary>
+        static void PushOut(SphereCollider s, BoxCollider box)
         {
             float r = Radius(s);
-            Vector3 p = s.transform.position;
-            if (c is SphereCollider o) return Vector3.Distance(p, o.transform.position) < r + Radius(o);
-            BoxCollider box = (BoxCollider)c;
-            Vector3 half = Vector3.Scale(box.size, box.transform.lossyScale) / 2f;
-            Vector3 d = Quaternion.Inverse(box.transform.rotation) * (p - box.transform.position);
-            Vector3 near = new Vector3(Math.Clamp(d.x, -Math.Abs(half.x), Math.Abs(half.x)),
-                Math.Clamp(d.y, -Math.Abs(half.y), Math.Abs(half.y)), Math.Clamp(d.z, -Math.Abs(half.z), Math.Abs(half.z)));
-            return Vector3.Distance(d, near) < r;
+            Vector3 d = Local(box, s.transform.position, out Vector3 half);
+            Vector3 near = Nearest(d, half);
+            Vector3 outward = d - near;
+            if (outward.magnitude > 1e-5f) d = near + outward.normalized * r;
+            else if (half.x - Math.Abs(d.x) < half.z - Math.Abs(d.z)) d.x = (d.x < 0f ? -1f : 1f) * (half.x + r);
+            else d.z = (d.z < 0f ? -1f : 1f) * (half.z + r);
+            s.transform.position = box.transform.position + box.transform.rotation * d;
         }
 
         /// <summary>The radius scaled by the largest of the object's world scales.</summary>
