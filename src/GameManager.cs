@@ -166,12 +166,13 @@ public class GameManager : MonoBehaviour
             {
                 if (gameOver)
                 {
-                    // Game over clears the saved-game flag, so Play no longer offers Load.
+                    // Game over clears the saved-game flag and writes it, so Play no longer offers Load.
                     nhapM.color = new Color32(255, 255, 255, 0);
                     inGame = false;
                     Abc[11].SetActive(false);
                     stage = 0;
                     highScore[4] = 0;
+                    saveDc();
                     StartCoroutine(brickResult());
 
 
@@ -358,7 +359,7 @@ public class GameManager : MonoBehaviour
         else if (hienThuong)
         {
             GUI.Box(new Rect(mocOX - nutDv * 8, mocOY - nutDv * 2, nutDv * 16, nutDv * 8), "Level Up", skin.GetStyle("l"));
-            GUI.Box(new Rect(mocOX - nutDv * 7, mocOY + nutDv * 8, nutDv * 14, nutDv * 2), "<color=#fffff> Bonus: " + (breadList.Count * 10) + "</color>", skin.GetStyle("i"));
+            GUI.Box(new Rect(mocOX - nutDv * 7, mocOY + nutDv * 8, nutDv * 14, nutDv * 2), "<color=#ffffff> Bonus: " + (breadList.Count * 10) + "</color>", skin.GetStyle("i"));
         }
         else if (pause && pau1se)
         {
@@ -1445,13 +1446,14 @@ public class GameManager : MonoBehaviour
     /// <summary>
     /// Replays the same stage after a non-mission colour runs out. abc() runs before the first
     /// yield and clears choiLai there, so Update starts this coroutine only once. Because lvUp is
-    /// false at that point, the replay costs one life.
+    /// false at that point, the replay costs one life, and the last life ends the game instead.
     /// </summary>
     IEnumerator choiLaiStage()
     {
         nhapM.color = new Color32(255, 255, 255, 0);
         if (stage > highScore[3]) { highScore[3] = stage; }
         abc();
+        if (gameOver) yield break;
         yield return new WaitForSeconds(.5f);
         atkKhoiDau();
         taoAtkGachLv();
@@ -1472,7 +1474,7 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            life -= 1;
+            brickOver();
         }
         if (stage > 34) { highScore[3] = 35; stage = 0; }
         enemyScore = 0;
@@ -2502,8 +2504,8 @@ public class GameManager : MonoBehaviour
     void comScore()
     {
         GUI.Box(new Rect(mocOX - nutDv * 8, mocOY - nutDv * 2, nutDv * 16, nutDv * 8), "GAME OVER", skin.GetStyle("l"));
-        GUI.Box(new Rect(mocOX - nutDv * 7, mocOY + nutDv * 8, nutDv * 14, nutDv * 2), "<color=#fffff> Score: " + userScore + "</color>", skin.GetStyle("i"));
-        GUI.Box(new Rect(mocOX - nutDv * 7, mocOY + nutDv * 13, nutDv * 14, nutDv * 2), "<color=#fffff> High Score: " + highScore[0] + "</color>", skin.GetStyle("i"));
+        GUI.Box(new Rect(mocOX - nutDv * 7, mocOY + nutDv * 8, nutDv * 14, nutDv * 2), "<color=#ffffff> Score: " + userScore + "</color>", skin.GetStyle("i"));
+        GUI.Box(new Rect(mocOX - nutDv * 7, mocOY + nutDv * 13, nutDv * 14, nutDv * 2), "<color=#ffffff> High Score: " + highScore[0] + "</color>", skin.GetStyle("i"));
     }
     /// <summary>
     /// Places the first pooled box right at the bar and sets lanDau. The first catch then plays no

@@ -87,7 +87,7 @@ public class GameTests : Play
     {
         LeaveOneBrickInTheBallsWay(0);
         Commands.Wait(0.5f);
-        Assert.Equal(new[] { "Level Up", "<color=#fffff> Bonus: 240</color>" }, Boxes().Skip(1));
+        Assert.Equal(new[] { "Level Up", "<color=#ffffff> Bonus: 240</color>" }, Boxes().Skip(1));
         Commands.Wait(3f);
         Assert.Equal(1, game.stage);
         Assert.Equal(4, game.life);
@@ -102,7 +102,7 @@ public class GameTests : Play
     }
 
     [Fact]
-    public void LastBrickOfAnotherColourReplaysTheStage()
+    public void LastBrickOfAnotherColourReplaysTheStageOrOnTheLastLifeEndsTheGame()
     {
         LeaveOneBrickInTheBallsWay(2);
         Commands.Wait(2.5f);
@@ -110,6 +110,15 @@ public class GameTests : Play
         Assert.Equal(2, game.life);
         Assert.Equal(48, game.breadList.Count);
         Assert.Contains("Ready?", Buttons());
+
+        LeaveOneBrickInTheBallsWay(2);
+        game.life = 1;
+        Commands.Wait(2.5f);
+        Assert.Equal(new[] { "GAME OVER", "<color=#ffffff> Score: 0</color>", "<color=#ffffff> High Score: 0</color>" }, Boxes());
+        Assert.Empty(game.breadList);
+        Commands.Key(KeyCode.Escape);
+        Commands.Wait(0.5f);
+        Assert.Contains("Play", Buttons());
     }
 
     [Fact]
@@ -130,7 +139,7 @@ public class GameTests : Play
         game.userScore = 150;
         Aim(7f, -10f, 0f, -1f);
         Commands.Wait(2f);
-        Assert.Equal(new[] { "GAME OVER", "<color=#fffff> Score: 150</color>", "<color=#fffff> High Score: 0</color>" }, Boxes());
+        Assert.Equal(new[] { "GAME OVER", "<color=#ffffff> Score: 150</color>", "<color=#ffffff> High Score: 0</color>" }, Boxes());
         Commands.Key(KeyCode.Escape);
         Commands.Wait(0.5f);
         Assert.Contains("Play", Buttons());

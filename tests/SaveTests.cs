@@ -59,6 +59,22 @@ public class SaveTests : Play
         Assert.Equal(48, game.breadList.Count);
     }
 
+    [Fact]
+    public void GameOverWithoutAHighScoreStopsOfferingLoadAfterARestart()
+    {
+        NewGame();
+        Commands.Key(KeyCode.Escape);
+        Commands.Key(KeyCode.Escape);
+        game.life = 1;
+        Aim(7f, -10f, 0f, -1f);
+        Commands.Wait(2f);
+        Commands.Key(KeyCode.Escape);
+        Commands.Wait(0.5f);
+        Start();
+        Click("Play");
+        Assert.Equal(new[] { "New Game", "Stage", "Back" }, Buttons().Take(3));
+    }
+
     [Theory]
     [InlineData(0, 6)]
     [InlineData(1, 9)]
