@@ -37,9 +37,11 @@ public class BallControl : MonoBehaviour
 			chuyenHuong();
 		}
 		transform.position += direct.normalized * vanToc * Time.deltaTime;
-		// vtCoDown zeroes unEf straight away, so each nonzero request starts only one coroutine.
+		// vtCoDown zeroes unEf straight away, so each nonzero request starts only one coroutine,
+		// and the countdown of an earlier request is stopped first.
 		if (unEf != 0)
 		{
+			StopAllCoroutines();
 			StartCoroutine(vtCoDown());
 		}
 	}
@@ -241,9 +243,10 @@ public class BallControl : MonoBehaviour
 		if (vcP)
 		{
 			// A paddle hit has already set direct in OnCollisionEnter, so this frame only clears
-			// the flags.
+			// the flags and drops the other contacts.
 			vcP = false;
 			coVc = false;
+			chams = new List<GameObject>();
 			return;
 		}
 

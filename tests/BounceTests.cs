@@ -84,7 +84,7 @@ public class BounceTests : Play
     }
 
     [Fact]
-    public void BallThatMeetsTheBarAndASideWallInOneFrameStaysInTheField()
+    public void BallThatMeetsTheBarAndASideWallInOneFrameStaysInTheFieldAndForgetsTheWall()
     {
         NewGame();
         Commands.Drag(-8f, -19.24f, -4f, -19.24f);
@@ -93,6 +93,14 @@ public class BounceTests : Play
         Commands.Wait(3f);
         Assert.InRange(Ball.transform.position.x, -8f, 8f);
         Assert.InRange(Ball.transform.position.z, -15f, 11f);
+
+        // The wall met in the bar's frame is dropped, so the next brick alone is hit and broken.
+        Aim(-7.5f, -18.55f, -0.87f, -0.5f);
+        Commands.Wait(0.1f);
+        gach brick = BrickAt(-3f, 3f);
+        Aim(-3f, 1f, 0f, 1f);
+        Commands.Wait(0.5f);
+        Assert.DoesNotContain(brick, game.breadList);
     }
 
     [Fact]

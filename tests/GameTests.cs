@@ -151,10 +151,10 @@ public class GameTests : Play
     public void CaughtBoxShowsItsNameAndAppliesItsEffectForAWhile()
     {
         NewGame();
-        int seed = Enumerable.Range(0, 1000).First(n =>
+        int seed = Enumerable.Range(0, 10000).First(n =>
         {
             UnityEngine.Random.InitState(n);
-            return new[] { 1, 3, 5 }.All(id => UnityEngine.Random.Range(1, UnityEngine.Random.Range(5, 7)) == id);
+            return new[] { 1, 3, 3, 5 }.All(id => UnityEngine.Random.Range(1, UnityEngine.Random.Range(5, 7)) == id);
         });
         UnityEngine.Random.InitState(seed);
 
@@ -168,7 +168,12 @@ public class GameTests : Play
         CatchBox();
         Assert.Contains("Ball Slow Down", Boxes());
         Assert.Equal(6.5f, Ball.vanToc);
-        Commands.Wait(10.5f);
+        Commands.Wait(5f);
+        // A second catch starts the ten seconds again.
+        CatchBox();
+        Commands.Wait(7f);
+        Assert.Equal(6.5f, Ball.vanToc);
+        Commands.Wait(3.5f);
         Assert.Equal(8f, Ball.vanToc);
 
         CatchBox();

@@ -194,6 +194,8 @@ namespace UnityEngine
             Host.Resume(new Host.Routine { owner = this, body = routine });
         }
 
+        public void StopAllCoroutines() { Host.routines.RemoveAll(r => r.owner == this); }
+
         /// <summary>Calls the script's own method of that name, if it has one.</summary>
         internal void Send(string message, params object[] args)
         {
