@@ -116,9 +116,7 @@ public class GameTests : Play
         Commands.Wait(2.5f);
         Assert.Equal(new[] { "GAME OVER", "<color=#ffffff> Score: 0</color>", "<color=#ffffff> High Score: 0</color>" }, Boxes());
         Assert.Empty(game.breadList);
-        Commands.Key(KeyCode.Escape);
-        Commands.Wait(0.5f);
-        Assert.Contains("Play", Buttons());
+        EscapeToMenu();
     }
 
     [Fact]
@@ -140,9 +138,7 @@ public class GameTests : Play
         Aim(7f, -10f, 0f, -1f);
         Commands.Wait(2f);
         Assert.Equal(new[] { "GAME OVER", "<color=#ffffff> Score: 150</color>", "<color=#ffffff> High Score: 0</color>" }, Boxes());
-        Commands.Key(KeyCode.Escape);
-        Commands.Wait(0.5f);
-        Assert.Contains("Play", Buttons());
+        EscapeToMenu();
         Assert.Equal(150, game.highScore[0]);
         Assert.Equal(0, game.highScore[4]);
     }

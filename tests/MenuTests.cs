@@ -21,9 +21,7 @@ public class MenuTests : Play
         Start();
         Click("High Score");
         Assert.Equal(new[] { "300", "200", "100" }, Boxes());
-        Commands.Key(KeyCode.Escape);
-        Commands.Wait(0.5f);
-        Assert.Contains("Play", Buttons());
+        EscapeToMenu();
     }
 
     [Fact]
@@ -56,10 +54,8 @@ public class MenuTests : Play
         Click("SPP");
         Assert.True(game.Abc[13].activeSelf);
         Assert.Equal(new[] { Toggle }, Buttons());
-        Commands.Key(KeyCode.Escape);
-        Commands.Wait(0.5f);
+        EscapeToMenu();
         Assert.False(game.Abc[13].activeSelf);
-        Assert.Contains("Play", Buttons());
     }
 
     [Fact]

@@ -73,6 +73,14 @@ public abstract class Play : IDisposable
         Commands.Wait(0.5f);
     }
 
+    /// <summary>Escape from the game-over, high-score or SPP screen, back to the main menu.</summary>
+    protected static void EscapeToMenu()
+    {
+        Commands.Key(KeyCode.Escape);
+        Commands.Wait(0.5f);
+        Assert.Contains("Play", Buttons());
+    }
+
     public void Dispose()
     {
         Assert.Empty(Host.errors);

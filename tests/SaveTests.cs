@@ -67,9 +67,8 @@ public class SaveTests : Play
         Commands.Key(KeyCode.Escape);
         game.life = 1;
         Aim(7f, -10f, 0f, -1f);
-        Commands.Wait(2f);
-        Commands.Key(KeyCode.Escape);
-        Commands.Wait(0.5f);
+        Commands.Wait(3f);
+        EscapeToMenu();
         Start();
         Click("Play");
         Assert.Equal(new[] { "New Game", "Stage", "Back" }, Buttons().Take(3));
