@@ -10,7 +10,7 @@ public class GameManager : MonoBehaviour
     public AudioClip[] aud;
 
     AudioSource sound, sound2;
-    private bool tang1;
+    private bool confirmNew;
     public int stage;
     public List<GameObject> Floor;
     public List<GameObject> Players;
@@ -24,7 +24,7 @@ public class GameManager : MonoBehaviour
     public int userScore;
     public int enemyScore;
 
-    int cG;
+    int serveSign;
     bool cho;
     bool findLv;
     public int vcCount, life;
@@ -41,7 +41,7 @@ public class GameManager : MonoBehaviour
     public int[] highScore;
     public int mission;
 
-    bool inGame, ready, pau1se, showHs, optn, d4, heo;
+    bool inGame, ready, pauseMenu, showHs, optn, showCredits, showHelp;
     public bool pause;
     public bool msic, mainMenu;
     bool awakeGame;
@@ -184,9 +184,9 @@ public class GameManager : MonoBehaviour
                         // The first Escape pauses the game and writes the whole game to disk.
                         // highScore[4] = 1 is stored before saveDc, which records that a resumable
                         // save exists. A second Escape resumes.
-                        if (!pau1se && !pause)
+                        if (!pauseMenu && !pause)
                         {
-                            pau1se = !pau1se; pause = !pause;
+                            pauseMenu = !pauseMenu; pause = !pause;
                             highScore[4] = 1;
                             saveDc();
                             saveGM("a1.Xml");
@@ -194,10 +194,10 @@ public class GameManager : MonoBehaviour
                             savePlayer("a3.Xml");
                             saveBricks("a4.Xml");
                         }
-                        else if (pau1se)
+                        else if (pauseMenu)
                         {
-                            pau1se = !pau1se;
-                            StartCoroutine(endPau1se());
+                            pauseMenu = !pauseMenu;
+                            StartCoroutine(endPause());
                         }
                     }
 
@@ -235,7 +235,7 @@ public class GameManager : MonoBehaviour
     /// Clears the pause flag half a second after the menu closes, so the key press that resumed
     /// play is not also read as game input.
     /// </summary>
-    IEnumerator endPau1se()
+    IEnumerator endPause()
     {
         yield return new WaitForSeconds(.5f);
         pause = false;
@@ -338,7 +338,7 @@ public class GameManager : MonoBehaviour
             if (GUI.Button(rec19, "SPP", skin.GetStyle("c")))
             {
                 mainMenu = false;
-                d4 = true;
+                showCredits = true;
                 Abc[13].SetActive(true);
                 Destroy(Menus[0]);
             }
@@ -361,13 +361,13 @@ public class GameManager : MonoBehaviour
             GUI.Box(new Rect(mocOX - nutDv * 8, mocOY - nutDv * 2, nutDv * 16, nutDv * 8), "Level Up", skin.GetStyle("l"));
             GUI.Box(new Rect(mocOX - nutDv * 7, mocOY + nutDv * 8, nutDv * 14, nutDv * 2), "<color=#ffffff> Bonus: " + (breadList.Count * 10) + "</color>", skin.GetStyle("i"));
         }
-        else if (pause && pau1se)
+        else if (pause && pauseMenu)
         {
 
             if (GUI.Button(rec3, "Continue", skin.GetStyle("c")))
             {
                 pause = false;
-                pau1se = false;
+                pauseMenu = false;
             }
             if (GUI.Button(rec4, msic ? "Sound: ON" : "Sound: OFF", skin.GetStyle("c")))
             {
@@ -382,28 +382,28 @@ public class GameManager : MonoBehaviour
             if (GUI.Button(rec1, "Exit", skin.GetStyle("c")))
             {
                 pause = false;
-                pau1se = false;
+                pauseMenu = false;
                 inGame = false;
                 Abc[11].SetActive(false);
                 saveGM("a1.Xml");
-                todefaul();
+                toDefault();
                 toMainMenu();
 
             }
         }
-        else if (tang1)
+        else if (confirmNew)
         {
             // Confirming a new game over an existing save starts at stage 0 with 3 lives.
             if (GUI.Button(rec3, "Confirm?", skin.GetStyle("c")))
             {
                 stage = 0;
                 life = 3;
-                tang1 = false; cHOn = false;
+                confirmNew = false; cHOn = false;
                 StartCoroutine(taoAtkGach());
             }
             if (GUI.Button(rec4, "Back", skin.GetStyle("c")))
             {
-                tang1 = false;
+                confirmNew = false;
                 cHOn = true;
                 coLoad = true;
             }
@@ -431,7 +431,7 @@ public class GameManager : MonoBehaviour
                 }
                 if (GUI.Button(rec4, "New Game", skin.GetStyle("c")))
                 {
-                    tang1 = true;
+                    confirmNew = true;
                     cHOn = false;
                 }
                 if (GUI.Button(rec5, "Stage", skin.GetStyle("c")))
@@ -470,15 +470,15 @@ public class GameManager : MonoBehaviour
                 }
             }
         }
-        else if (heo)
+        else if (showHelp)
         {
             hepInfo();
-            if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.F1)) { heo = false; Abc[9].SetActive(heo); optn = true; }
+            if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.F1)) { showHelp = false; Abc[9].SetActive(showHelp); optn = true; }
         }
-        else if (d4)
+        else if (showCredits)
         {
             GUI.Box(new Rect(Screen.width / 2 - (nutDv * 7), Screen.height - (nutDv * 21), nutDv * 14, nutDv * 2), "Steel Ping Pong", skin.GetStyle("n"));
-            if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.F1)) { d4 = false; Abc[13].SetActive(false); StartCoroutine(chayMenu()); }
+            if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.F1)) { showCredits = false; Abc[13].SetActive(false); StartCoroutine(chayMenu()); }
         }
         else if (optn)
         {
@@ -492,8 +492,8 @@ public class GameManager : MonoBehaviour
             }
             if (GUI.Button(rec5, "Help", skin.GetStyle("c")))
             {
-                optn = false; heo = true;
-                Abc[9].SetActive(heo);
+                optn = false; showHelp = true;
+                Abc[9].SetActive(showHelp);
             }
             if (GUI.Button(rec1, "Back", skin.GetStyle("c")))
             {
@@ -522,8 +522,8 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Starts play two seconds after "Ready?" is pressed. The ball's launch speed is 8, and cG sets
-    /// the sign of its z direction.
+    /// Starts play two seconds after "Ready?" is pressed. The ball's launch speed is 8, and serveSign
+    /// sets the sign of its z direction.
     /// </summary>
     IEnumerator Sansang()
     {
@@ -533,7 +533,7 @@ public class GameManager : MonoBehaviour
         Abc[11].SetActive(true);
         inGame = true;
         balls[0].vanToc = 8;
-        balls[0].direct = new Vector3(1f, 0f, -Mathf.Tan(Mathf.PI / 2) * cG);
+        balls[0].direct = new Vector3(1f, 0f, -Mathf.Tan(Mathf.PI / 2) * serveSign);
     }
 
     void hepInfo()
@@ -652,9 +652,9 @@ public class GameManager : MonoBehaviour
         CreateFloor(stage);
         CreateUser(0);
         user.transform.position = new Vector3(0, 0.5f, -(floorHeight / 2 + 4.5f));
-        cG = (1);
+        serveSign = (1);
 
-        todefaul();
+        toDefault();
         CreateBox();
         CreateBreakBall();
         ramNho();
@@ -684,7 +684,7 @@ public class GameManager : MonoBehaviour
         PlayMusic(5);
         CreateFloor(stage);
         CreateBox();
-        cG = (1);
+        serveSign = (1);
         pause = true;
         ramNho();
         mB = Resources.Load<Texture2D>(("a/" + (mission + 1).ToString()));
@@ -694,7 +694,7 @@ public class GameManager : MonoBehaviour
 
     }
 
-    void todefaul()
+    void toDefault()
     {
 
         enemyScore = 0;
@@ -1111,7 +1111,7 @@ public class GameManager : MonoBehaviour
         inGame = true;
         Abc[11].SetActive(true);
         balls[0].vanToc = 8f;
-        balls[0].direct = new Vector3(1f, 0f, -Mathf.Tan(Mathf.PI / 2) * cG);
+        balls[0].direct = new Vector3(1f, 0f, -Mathf.Tan(Mathf.PI / 2) * serveSign);
 
 
     }
@@ -1353,12 +1353,12 @@ public class GameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Called when the ball is lost. cG = -1 flips the launch direction for the next serve. The bar
-    /// preview is moved off screen. Only when u is true does a life go and the sound play.
+    /// Called when the ball is lost. serveSign = -1 flips the launch direction for the next serve. The
+    /// bar preview is moved off screen. Only when u is true does a life go and the sound play.
     /// </summary>
     public void vcVsDeath(bool u)
     {
-        cG = -1;
+        serveSign = -1;
         cho = true;
         nhapO.position = new Vector3(0, 0, -20);
         if (u)
@@ -1407,7 +1407,7 @@ public class GameManager : MonoBehaviour
 
     /// <summary>
     /// Moves on to the next stage. lvUp is cleared before the first yield, so Update starts this
-    /// only once. Here the stage goes up and two lives are added. abc() then sees lvUp false and
+    /// only once. Here the stage goes up and two lives are added. resetStage() then sees lvUp false and
     /// takes one life back, so the net change is +1 (3 lives become 5, then 4).
     /// </summary>
     IEnumerator nextAtkStage()
@@ -1434,7 +1434,7 @@ public class GameManager : MonoBehaviour
         userScore += breadList.Count * 10;
         // highScore[3] is the count of unlocked stages. Reaching stage 5 unlocks buttons 1 to 6.
         if (stage > highScore[3]) { highScore[3] = stage; }
-        abc();
+        resetStage();
         yield return new WaitForSeconds(.5f);
         atkKhoiDau();
         taoAtkGachLv();
@@ -1444,7 +1444,7 @@ public class GameManager : MonoBehaviour
 
     }
     /// <summary>
-    /// Replays the same stage after a non-mission colour runs out. abc() runs before the first
+    /// Replays the same stage after a non-mission colour runs out. resetStage() runs before the first
     /// yield and clears choiLai there, so Update starts this coroutine only once. Because lvUp is
     /// false at that point, the replay costs one life, and the last life ends the game instead.
     /// </summary>
@@ -1452,7 +1452,7 @@ public class GameManager : MonoBehaviour
     {
         nhapM.color = new Color32(255, 255, 255, 0);
         if (stage > highScore[3]) { highScore[3] = stage; }
-        abc();
+        resetStage();
         if (gameOver) yield break;
         yield return new WaitForSeconds(.5f);
         atkKhoiDau();
@@ -1465,7 +1465,7 @@ public class GameManager : MonoBehaviour
     /// rebuilt, so any Expand or Collapse state from the last stage is dropped. The ball is parked
     /// below the field at zero speed until "Ready?" relaunches it.
     /// </summary>
-    void abc()
+    void resetStage()
     {
         if (lvUp)
         {
