@@ -37,13 +37,13 @@ public class GameManager : MonoBehaviour
 
     private List<GameObject> Menus;
 
-    public List<gach> breadList;
+    public List<gach> brickList;
     public int[] highScore;
     public int mission;
 
     bool inGame, ready, pauseMenu, showHs, optn, showCredits, showHelp;
     public bool pause;
-    public bool msic, mainMenu;
+    public bool music, mainMenu;
     bool awakeGame;
     int buocChon;
     public bool coLoad;
@@ -74,7 +74,7 @@ public class GameManager : MonoBehaviour
 
     private void Awake()
     {
-        msic = false;
+        music = false;
         instance = this;
         awakeGame = true;
         nhapO = Instantiate(Abc[12], new Vector3(0.0f, 0.5f, -14.5f), Quaternion.identity).transform;
@@ -98,7 +98,7 @@ public class GameManager : MonoBehaviour
         showNaEff = new bool[4];
         nameEff = new string[] { " ", " ", " ", " " };
         Menus = new List<GameObject>();
-        breadList = new List<gach>();
+        brickList = new List<gach>();
         Boxes = new List<GameObject>();
         // highScore layout: [0] to [2] are the top three scores, highest first. [3] is the
         // unlocked-stage count, where -1 means none. [4] is 1 while a paused game is saved and 0
@@ -126,12 +126,12 @@ public class GameManager : MonoBehaviour
         if (System.IO.File.Exists(Application.persistentDataPath + "/" + "a1.Xml"))
         {
             GMXml tm = SaveLoad.loadGM(Application.persistentDataPath + "/" + "a1.Xml");
-            msic = tm.ms;
+            music = tm.ms;
             hienBang = tm.bang;
         }
         else
         {
-            msic = true;
+            music = true;
             hienBang = true;
         }
         // awakeGame is set in Awake, so the menu is built once on the first Start.
@@ -359,7 +359,7 @@ public class GameManager : MonoBehaviour
         else if (hienThuong)
         {
             GUI.Box(new Rect(mocOX - nutDv * 8, mocOY - nutDv * 2, nutDv * 16, nutDv * 8), "Level Up", skin.GetStyle("l"));
-            GUI.Box(new Rect(mocOX - nutDv * 7, mocOY + nutDv * 8, nutDv * 14, nutDv * 2), "<color=#ffffff> Bonus: " + (breadList.Count * 10) + "</color>", skin.GetStyle("i"));
+            GUI.Box(new Rect(mocOX - nutDv * 7, mocOY + nutDv * 8, nutDv * 14, nutDv * 2), "<color=#ffffff> Bonus: " + (brickList.Count * 10) + "</color>", skin.GetStyle("i"));
         }
         else if (pause && pauseMenu)
         {
@@ -369,9 +369,9 @@ public class GameManager : MonoBehaviour
                 pause = false;
                 pauseMenu = false;
             }
-            if (GUI.Button(rec4, msic ? "Sound: ON" : "Sound: OFF", skin.GetStyle("c")))
+            if (GUI.Button(rec4, music ? "Sound: ON" : "Sound: OFF", skin.GetStyle("c")))
             {
-                msic = !msic;
+                music = !music;
             }
             if (GUI.Button(rec5, hienBang ? "Board: ON" : "Board: OFF", skin.GetStyle("c")))
             {
@@ -482,9 +482,9 @@ public class GameManager : MonoBehaviour
         }
         else if (optn)
         {
-            if (GUI.Button(rec3, msic ? "Sound: ON" : "Sound: OFF", skin.GetStyle("c")))
+            if (GUI.Button(rec3, music ? "Sound: ON" : "Sound: OFF", skin.GetStyle("c")))
             {
-                msic = !msic;
+                music = !music;
             }
             if (GUI.Button(rec4, hienBang ? "Board: ON" : "Board: OFF", skin.GetStyle("c")))
             {
@@ -1010,7 +1010,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public void anDrtBox(Vector3 b)
     {
-        if (msic && !lanDau)
+        if (music && !lanDau)
         {
             sound2.PlayOneShot(aud[4], 0.8f);
         }
@@ -1139,9 +1139,9 @@ public class GameManager : MonoBehaviour
         StartCoroutine(dropBox(g.transform.position));
         g.transform.position = new Vector3(0, -10, 0);
         g.gameObject.SetActive(false);
-        // The count runs while g is still in breadList, so a count of 1 means g is the last brick
+        // The count runs while g is still in brickList, so a count of 1 means g is the last brick
         // of its colour. Removing g first would make this test wrong.
-        if (breadList.Where(x => x.mau == g.mau).Count() == 1)
+        if (brickList.Where(x => x.mau == g.mau).Count() == 1)
         {
             if (g.mau == mission)
             {
@@ -1154,7 +1154,7 @@ public class GameManager : MonoBehaviour
             }
         }
         // Removed only after the last-of-colour check above.
-        breadList.Remove(g);
+        brickList.Remove(g);
     }
 
     /// <summary>
@@ -1375,8 +1375,8 @@ public class GameManager : MonoBehaviour
     {
         gameOver = false; showScore = true;
 
-        for (int i = 0; i < breadList.Count; i++) { breadList[i].tg = 100; }
-        breadList = new List<gach>();
+        for (int i = 0; i < brickList.Count; i++) { brickList[i].tg = 100; }
+        brickList = new List<gach>();
         enemyScore = 0;
         for (int i = 0; i < balls.Count; i++) { balls[i].transform.position = new Vector3(0, -5f, 0f); balls[i].direct = new Vector3(0, 0, 0); balls[i].gameObject.SetActive(false); }
         yield return new WaitForSeconds(0.5f);
@@ -1390,7 +1390,7 @@ public class GameManager : MonoBehaviour
     void xoaAll()
     {
 
-        balls = new List<BallControl>(); breadList = new List<gach>(); Boxes = new List<GameObject>();
+        balls = new List<BallControl>(); brickList = new List<gach>(); Boxes = new List<GameObject>();
         for (int i = 0; i < Abc[0].transform.childCount; i++)
         {
             Destroy(Abc[0].transform.GetChild(i).gameObject);
@@ -1431,7 +1431,7 @@ public class GameManager : MonoBehaviour
         hienThuong = false;
         // Bonus of 10 points for each brick still on the field. With 12 bricks left this adds 120,
         // the same figure shown in the "Level Up" box.
-        userScore += breadList.Count * 10;
+        userScore += brickList.Count * 10;
         // highScore[3] is the count of unlocked stages. Reaching stage 5 unlocks buttons 1 to 6.
         if (stage > highScore[3]) { highScore[3] = stage; }
         resetStage();
@@ -1545,7 +1545,7 @@ public class GameManager : MonoBehaviour
                 tem2.setLv(grc.pL[i].lv);
                 tem2.setImage(tem2.mau);
                 tem.transform.parent = Abc[0].transform;
-                breadList.Add(tem2);
+                brickList.Add(tem2);
             }
             else
             {
@@ -1554,7 +1554,7 @@ public class GameManager : MonoBehaviour
                 tem2.setLv(grc.pL[i].lv);
                 tem2.setImage(tem2.mau);
                 tem.transform.parent = Abc[0].transform;
-                breadList.Add(tem2);
+                brickList.Add(tem2);
             }
 
         }
@@ -1619,7 +1619,7 @@ public class GameManager : MonoBehaviour
 
     void saveBricks(string a)
     {
-        SaveLoad.SaveGach(SaveLoad.createGLX(breadList), Application.persistentDataPath + "/" + a);
+        SaveLoad.SaveGach(SaveLoad.createGLX(brickList), Application.persistentDataPath + "/" + a);
     }
 
     /// <summary>
@@ -1640,7 +1640,7 @@ public class GameManager : MonoBehaviour
         gach tem2 = tem.GetComponent<gach>();
         tem2.setLv(lv);
         tem.transform.parent = Abc[0].transform;
-        breadList.Add(tem2);
+        brickList.Add(tem2);
     }
     void createANgGach(int lv, Vector3 pos, float a)
     {
@@ -1648,7 +1648,7 @@ public class GameManager : MonoBehaviour
         gach tem2 = tem.GetComponent<gach>();
         tem2.setLv(lv); tem.transform.rotation = Quaternion.Euler(new Vector3(0f, a, 0));
         tem.transform.parent = Abc[0].transform;
-        breadList.Add(tem2);
+        brickList.Add(tem2);
     }
     void createANOb2(Vector3 pos, float a)
     {
@@ -2493,7 +2493,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public void PlayMusic(int n)
     {
-        if (msic)
+        if (music)
             sound.PlayOneShot(aud[n], 50);
     }
 

@@ -402,7 +402,7 @@ public class SaveLoad
             man=GameManager.instance.stage,
             uScore=GameManager.instance.userScore,
             eScore=GameManager.instance.enemyScore,
-            ms=GameManager.instance.msic,
+            ms=GameManager.instance.music,
             bang=GameManager.instance.hienBang,
             mT=GameManager.instance.mission
         };

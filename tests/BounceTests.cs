@@ -27,17 +27,17 @@ public class BounceTests : Play
         Aim(3.5f, 1f, 0f, 1f);
         Commands.Wait(0.3f);
         AssertHeading(0f, -1f, Ball.direct);
-        Assert.Equal(47, game.breadList.Count);
+        Assert.Equal(47, game.brickList.Count);
 
         Aim(1f, 3.5f, 1f, 0f);
         Commands.Wait(0.3f);
         AssertHeading(-1f, 0f, Ball.direct);
-        Assert.Equal(46, game.breadList.Count);
+        Assert.Equal(46, game.brickList.Count);
 
         Aim(6.5f, 9.5f, 1f, 1f);
         Commands.Wait(0.3f);
         AssertHeading(-0.71f, -0.71f, Ball.direct);
-        Assert.Equal(46, game.breadList.Count);
+        Assert.Equal(46, game.brickList.Count);
     }
 
     [Fact]
@@ -56,7 +56,7 @@ public class BounceTests : Play
             Aim(start.x, start.z, -normal.x, -normal.z);
             Commands.Wait(0.2f);
             AssertHeading(normal.x, normal.z, Ball.direct);
-            Assert.DoesNotContain(brick, game.breadList);
+            Assert.DoesNotContain(brick, game.brickList);
         }
     }
 
@@ -100,7 +100,7 @@ public class BounceTests : Play
         gach brick = BrickAt(-3f, 3f);
         Aim(-3f, 1f, 0f, 1f);
         Commands.Wait(0.5f);
-        Assert.DoesNotContain(brick, game.breadList);
+        Assert.DoesNotContain(brick, game.brickList);
     }
 
     [Fact]

@@ -10,7 +10,7 @@ public class GameTests : Play
         Start();
         Click("Play");
         Click("New Game");
-        Assert.Equal(48, game.breadList.Count);
+        Assert.Equal(48, game.brickList.Count);
         Assert.Equal(24, Bricks(0).Count);
         Assert.Equal(24, Bricks(2).Count);
         Assert.Equal(0, game.mission);
@@ -69,7 +69,7 @@ public class GameTests : Play
             return game.userScore;
         }).ToArray();
         Assert.Equal(new[] { 20, 41, 41, 61 }, scores);
-        Assert.Equal(44, game.breadList.Count);
+        Assert.Equal(44, game.brickList.Count);
         Assert.Contains("brick", Host.sounds);
     }
 
@@ -108,14 +108,14 @@ public class GameTests : Play
         Commands.Wait(2.5f);
         Assert.Equal(0, game.stage);
         Assert.Equal(2, game.life);
-        Assert.Equal(48, game.breadList.Count);
+        Assert.Equal(48, game.brickList.Count);
         Assert.Contains("Ready?", Buttons());
 
         LeaveOneBrickInTheBallsWay(2);
         game.life = 1;
         Commands.Wait(2.5f);
         Assert.Equal(new[] { "GAME OVER", "<color=#ffffff> Score: 0</color>", "<color=#ffffff> High Score: 0</color>" }, Boxes());
-        Assert.Empty(game.breadList);
+        Assert.Empty(game.brickList);
         EscapeToMenu();
     }
 

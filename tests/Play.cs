@@ -58,11 +58,11 @@ public abstract class Play : IDisposable
         Ball.direct = new Vector3(dx, 0f, dz);
     }
 
-    protected List<gach> Bricks(int colour) { return game.breadList.Where(g => g.mau == colour).ToList(); }
+    protected List<gach> Bricks(int colour) { return game.brickList.Where(g => g.mau == colour).ToList(); }
 
     protected gach BrickAt(float x, float z)
     {
-        return game.breadList.Single(g => g.transform.position.x == x && g.transform.position.z == z);
+        return game.brickList.Single(g => g.transform.position.x == x && g.transform.position.z == z);
     }
 
     /// <summary>Pause (which saves the game), then Exit to the main menu.</summary>

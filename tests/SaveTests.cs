@@ -30,10 +30,10 @@ public class SaveTests : Play
         Commands.Drag(-2f, -18f, 2f, -15f);
         Vector3 ball = Ball.transform.position;
         PauseAndExit();
-        Assert.Empty(game.breadList);
+        Assert.Empty(game.brickList);
         Click("Play");
         Click("Load");
-        Assert.Equal(47, game.breadList.Count);
+        Assert.Equal(47, game.brickList.Count);
         Assert.Equal(23, Bricks(0).Count);
         Assert.Equal(ball.x, Ball.transform.position.x, 3);
         Assert.Equal(ball.z, Ball.transform.position.z, 3);
@@ -56,7 +56,7 @@ public class SaveTests : Play
         Assert.Equal(new[] { "Load", "New Game", "Stage", "Back" }, Buttons().Take(4));
         Click("New Game");
         Click("Confirm?");
-        Assert.Equal(48, game.breadList.Count);
+        Assert.Equal(48, game.brickList.Count);
     }
 
     [Fact]
