@@ -628,13 +628,13 @@ public class GameManager : MonoBehaviour
         // both for drawing and for the touch hit test.
         rec21 = new Rect(Screen.width / 2 - (nutDv * 10), Screen.height - (nutDv * 7.5f), nutDv * 20, nutDv * 9);
         rec13 = new Rect[4];
-        float xxcv = Camera.main.WorldToScreenPoint(new Vector3(0, 0, 0)).x - (3 * nutDv);
-        float yycv = Screen.height - Camera.main.WorldToScreenPoint(new Vector3(0, 0, 0)).y;
+        float labelX = Camera.main.WorldToScreenPoint(new Vector3(0, 0, 0)).x - (3 * nutDv);
+        float labelY = Screen.height - Camera.main.WorldToScreenPoint(new Vector3(0, 0, 0)).y;
         // All four label slots start at the world origin. moveName moves each slot to the box that
         // was picked up.
         for (int i = 0; i < 4; i++)
         {
-            rec13[i] = new Rect(xxcv, yycv - (0.1f * nutDv), nutDv * 6, nutDv * 2);
+            rec13[i] = new Rect(labelX, labelY - (0.1f * nutDv), nutDv * 6, nutDv * 2);
         }
         rec15 = new Rect(Screen.width / 2 - (8 * nutDv), Screen.height - (26f * nutDv), 2 * nutDv, 2 * nutDv); rec22 = new Rect(Screen.width / 2 - (5.25f * nutDv), Screen.height - (26f * nutDv), 2 * nutDv, 2 * nutDv); rec23 = new Rect(Screen.width / 2 - (5.025f * nutDv), Screen.height - (25.75f * nutDv), 1.5f * nutDv, 1.5f * nutDv);
         rec17 = new Rect(Screen.width / 2 - (2.5f * nutDv), Screen.height - (26f * nutDv), 5 * nutDv, 2 * nutDv);
@@ -1076,11 +1076,11 @@ public class GameManager : MonoBehaviour
         else { lanDau = false; }
         returnName(boxID, n);
         showNaEff[n] = true;
-        float xxcv = Camera.main.WorldToScreenPoint(pos).x - (3 * nutDv);
-        float yycv = Screen.height - Camera.main.WorldToScreenPoint(pos).y;
+        float labelX = Camera.main.WorldToScreenPoint(pos).x - (3 * nutDv);
+        float labelY = Screen.height - Camera.main.WorldToScreenPoint(pos).y;
         for (int i = 0; i < 10; i++)
         {
-            rec13[n] = new Rect(xxcv, yycv - (0.1f * i * nutDv), nutDv * 6, nutDv * 2);
+            rec13[n] = new Rect(labelX, labelY - (0.1f * i * nutDv), nutDv * 6, nutDv * 2);
             if (lvUp || choiLai) { break; }
             yield return new WaitForSeconds(0.09f);
         }
@@ -1669,7 +1669,7 @@ public class GameManager : MonoBehaviour
     /// </summary>
     void taoAtkGachLv()
     {
-        int hTue = 0;
+        int mau = 0;
         if (stage == 0)
         {
 
@@ -1715,20 +1715,20 @@ public class GameManager : MonoBehaviour
                 {
                     if (i > 5)
                     {
-                        hTue = 0;
+                        mau = 0;
                     }
                     else if (i < -4)
                     {
-                        hTue = 2;
+                        mau = 2;
                     }
                     else
                     {
-                        hTue = 4;
+                        mau = 4;
                     }
                     if ((i < 6 && i > 2) || (i > -5 && i < -1))
                         ;
                     else
-                        createAGach(hTue, new Vector3(i - 0.5f, 0.73f, l));
+                        createAGach(mau, new Vector3(i - 0.5f, 0.73f, l));
 
 
                 }
@@ -1764,17 +1764,17 @@ public class GameManager : MonoBehaviour
                 {
                     if (((i + 6) % 4) > 1)
                     {
-                        hTue = 0;
+                        mau = 0;
                     }
                     else
                     {
-                        hTue = 3;
+                        mau = 3;
                     }
                     // Diamond shape: for row l, a brick is placed where |x|/2 < 5 - |6 - l|, so
                     // the widest rows are at l = 6.
                     if (Mathf.Abs(i - 0.5f) / 2 < 5 - Mathf.Abs(6 - l))
                     {
-                        createAGach(hTue, new Vector3(i - 0.5f, 0.73f, l - 2));
+                        createAGach(mau, new Vector3(i - 0.5f, 0.73f, l - 2));
                     }
 
 
@@ -1793,18 +1793,18 @@ public class GameManager : MonoBehaviour
                 {
                     if (j > 1)
                     {
-                        hTue = 6;
+                        mau = 6;
                     }
                     else if (j < -2)
                     {
-                        hTue = 3;
+                        mau = 3;
                     }
                     else
                     {
-                        hTue = 1;
+                        mau = 1;
                     }
 
-                    createAGach(hTue, new Vector3(j + 0.5f, 0.73f, l - 1));
+                    createAGach(mau, new Vector3(j + 0.5f, 0.73f, l - 1));
 
 
                 }
@@ -1833,27 +1833,27 @@ public class GameManager : MonoBehaviour
                 {
                     if (l < 7 && l > 3 && j < -3)
                     {
-                        hTue = 2;
+                        mau = 2;
                     }
                     else
                         if (l > 8)
                     {
-                        hTue = 2;
+                        mau = 2;
                     }
                     else
                         if (l > 3)
                     {
-                        hTue = 3;
+                        mau = 3;
                     }
                     else
                     {
-                        hTue = 4;
+                        mau = 4;
                     }
                     if ((j > 3) || (j > -5 && j < -2))
                         continue;
                     if ((l < 9 && l > 6) || (l > 1 && l < 3))
                         continue;
-                    createAGach(hTue, new Vector3(j + 0.5f, 0.73f, l));
+                    createAGach(mau, new Vector3(j + 0.5f, 0.73f, l));
 
                 }
 
@@ -1889,14 +1889,14 @@ public class GameManager : MonoBehaviour
                 for (int l = -7; l < 8; l++)
                 {
                     if (l > 3)
-                        hTue = 6;
-                    else if (l > -3) hTue = 3;
+                        mau = 6;
+                    else if (l > -3) mau = 3;
                     else
-                        hTue = 1;
+                        mau = 1;
                     // Diagonal pattern: a brick is placed only where j % 3 equals |l| % 4.
                     if (j % 3 == (Mathf.Abs(l) % 4))
                     {
-                        createAGach(hTue, new Vector3(l, 0.73f, j - 2.5f));
+                        createAGach(mau, new Vector3(l, 0.73f, j - 2.5f));
                     }
 
 
@@ -1910,13 +1910,13 @@ public class GameManager : MonoBehaviour
             for (int j = 11; j > 4; j--)
             {
                 if (j > 10)
-                    hTue = 2;
-                else if (j > 9) hTue = 3; else hTue = 0;
+                    mau = 2;
+                else if (j > 9) mau = 3; else mau = 0;
                 for (int l = -4; l < 5; l++)
                 {
 
 
-                    createAGach(hTue, new Vector3(l, 0.73f, j - 2.5f));
+                    createAGach(mau, new Vector3(l, 0.73f, j - 2.5f));
                 }
 
             }
@@ -1929,12 +1929,12 @@ public class GameManager : MonoBehaviour
             for (int j = 11; j > 0; j--)
             {
                 if (j > 7)
-                    hTue = 5;
-                else hTue = 1;
+                    mau = 5;
+                else mau = 1;
                 for (int l = -5; l < 6; l++)
                 {
                     if (j % 3 == Mathf.Abs(l) % 3 + 1)
-                        createAGach(hTue, new Vector3(l, 0.73f, j - 2.5f));
+                        createAGach(mau, new Vector3(l, 0.73f, j - 2.5f));
 
 
                 }
@@ -1991,13 +1991,13 @@ public class GameManager : MonoBehaviour
             for (int j = 10; j > -2; j--)
             {
                 if (j > 7)
-                    hTue = 2;
-                else if (j < 2) hTue = 6;
+                    mau = 2;
+                else if (j < 2) mau = 6;
                 else
-                    hTue = 1;
+                    mau = 1;
                 for (int l = -7; l < -3; l++)
                 {
-                    createAGach(hTue, new Vector3(l - 0.5f, 0.73f, j + 0.5f));
+                    createAGach(mau, new Vector3(l - 0.5f, 0.73f, j + 0.5f));
                 }
             }
 
@@ -2093,32 +2093,32 @@ public class GameManager : MonoBehaviour
                 {
                     if (l < 9 && l > 3 && j < 4 && j > -3)
                     {
-                        hTue = 1;
+                        mau = 1;
                     }
                     else
                         if (l > 8)
                     {
-                        hTue = 0;
+                        mau = 0;
                     }
                     else
                         if (j < -3)
                     {
-                        hTue = 4;
+                        mau = 4;
                     }
                     else
                         if (j > 3)
                     {
-                        hTue = 6;
+                        mau = 6;
                     }
                     else
                     {
-                        hTue = 0;
+                        mau = 0;
                     }
                     if ((j < 6 && j > 3) || (j > -5 && j < -2))
                         continue;
                     if ((l < 9 && l > 6) || (l > 1 && l < 4))
                         continue;
-                    createAGach(hTue, new Vector3(j - 0.5f, 0.73f, l + 0.5f));
+                    createAGach(mau, new Vector3(j - 0.5f, 0.73f, l + 0.5f));
 
                 }
 
@@ -2135,18 +2135,18 @@ public class GameManager : MonoBehaviour
                 {
                     if (l > 3)
                     {
-                        hTue = 4;
+                        mau = 4;
                     }
                     else
                         if (l > -3)
                     {
-                        hTue = 6;
+                        mau = 6;
                     }
                     else
                     {
-                        hTue = 1;
+                        mau = 1;
                     }
-                    createAGach(hTue, new Vector3(l - 0.5f, 0.73f, Mathf.Abs(l - 0.5f) > 2 ? 9f - ((j - 0.5f - 6.5f) + Mathf.Abs(l - 0.5f)) : (j + 1.5f)));
+                    createAGach(mau, new Vector3(l - 0.5f, 0.73f, Mathf.Abs(l - 0.5f) > 2 ? 9f - ((j - 0.5f - 6.5f) + Mathf.Abs(l - 0.5f)) : (j + 1.5f)));
                 
                 }
             }
@@ -2159,17 +2159,17 @@ public class GameManager : MonoBehaviour
             for (int j = 10; j > -2; j--)
             {
                 if (j > 7)
-                    hTue = 3;
+                    mau = 3;
                 else if (j == -1)
-                    hTue = 6;
+                    mau = 6;
                 else
-                    hTue = 2;
+                    mau = 2;
                 for (int l = -7; l < -3; l++)
                 {
                     if (j > 7 && l > -5 || j == 0)
                         continue;
 
-                    createAGach(hTue, new Vector3(l - 0.5f, 0.73f, j + 0.5f));
+                    createAGach(mau, new Vector3(l - 0.5f, 0.73f, j + 0.5f));
                 }
             }
 
@@ -2181,11 +2181,11 @@ public class GameManager : MonoBehaviour
             for (int j = 10; j > 1; j--)
             {
                 if (j < 8)
-                    hTue = 1;
+                    mau = 1;
                 for (int l = -6; l < 7; l += 2)
                 {
                     if (((j + Mathf.Abs(l)) % 3) < 2)
-                        createAGach(hTue, new Vector3(l, 0.73f, j - 2.5f));
+                        createAGach(mau, new Vector3(l, 0.73f, j - 2.5f));
 
 
                 }
@@ -2198,16 +2198,16 @@ public class GameManager : MonoBehaviour
             for (int j = -7; j < 9; j++)
             {
                 if (j > 4)
-                    hTue = 5;
+                    mau = 5;
                 else if (j > -4)
-                    hTue = 3;
+                    mau = 3;
                 else
-                    hTue = 1;
+                    mau = 1;
                 for (int l = 8; l < 11; l++)
                 {
                     if (Mathf.Abs(j - 0.5f) > 4 && l < 8 || l == 1)
                         continue;
-                    createAGach(hTue, new Vector3(j - 0.5f, 0.75f, Mathf.Abs(j - 0.5f) > 4 ? l - 1.5f : l - 5.5f));
+                    createAGach(mau, new Vector3(j - 0.5f, 0.75f, Mathf.Abs(j - 0.5f) > 4 ? l - 1.5f : l - 5.5f));
                 }
 
             }
@@ -2264,13 +2264,13 @@ public class GameManager : MonoBehaviour
             for (int j = 9; j > 0; j--)
             {
                 if (j > 8)
-                    hTue = 5;
+                    mau = 5;
                 else
                     if (j > 7)
-                    hTue = 1;
+                    mau = 1;
                 else
                 {
-                    hTue = 3;
+                    mau = 3;
                 }
                 for (int l = -3; l < 4; l++)
                 {
@@ -2278,7 +2278,7 @@ public class GameManager : MonoBehaviour
                     {
                         continue;
                     }
-                    createAGach(hTue, new Vector3(l, 0.73f, j));
+                    createAGach(mau, new Vector3(l, 0.73f, j));
                 }
             }
             mission = 3;
@@ -2383,14 +2383,14 @@ public class GameManager : MonoBehaviour
                 for (int l = 1; l < 9; l++)
                 {
                     if (l > 6)
-                        hTue = 1;
+                        mau = 1;
                     else if (l > 4)
-                        hTue = 2;
+                        mau = 2;
                     else if (l < 2)
-                        hTue = 5;
+                        mau = 5;
                     else
-                        hTue = 3;
-                    createAGach(hTue, new Vector3(j - 1.5f, 0.73f, l));
+                        mau = 3;
+                    createAGach(mau, new Vector3(j - 1.5f, 0.73f, l));
                 }
             }
             int g = -1;
@@ -2456,33 +2456,33 @@ public class GameManager : MonoBehaviour
                 // two bricks at yaw 25.
                 if ((j + 6) / 2 % 2==0)
                 {
-                    hTue = 6;
+                    mau = 6;
                 }
                 else
                 {
-                    hTue = (j + 6) / 2 % 4;
+                    mau = (j + 6) / 2 % 4;
                 }
                 for (int l = 0; l < 10; l += 5)
                 {
                    
-                    createANgGach(hTue, new Vector3(j, 0.73f, l + 1.5f), 25f);
+                    createANgGach(mau, new Vector3(j, 0.73f, l + 1.5f), 25f);
                 }
             }
             for (int j = -6; j < 7; j += 2)
             {
                 if ((j + 6) / 2 % 2==0)
                 {
-                    hTue = 6;
+                    mau = 6;
                 }
                 else
                 {
-                    hTue = (j + 6) / 2 % 4;
+                    mau = (j + 6) / 2 % 4;
                 }
                 for (int l = 0; l < 11; l += 5)
                 {
                     if (l == 0)
                         continue;
-                    createANgGach(hTue, new Vector3(j, 0.73f, l - 1), 75f);
+                    createANgGach(mau, new Vector3(j, 0.73f, l - 1), 75f);
                 }
             }
             mission = 6;

@@ -266,18 +266,18 @@ public class SaveLoad
     // Save Load Player
     public static PlayerXml createPX(Player p)
     {
-        int KatDi=0;
+        int limitSign=0;
         // udD stores the sign of hanChe against the default 6: 9 gives 1, 3 gives -1 and 6 gives 0,
         // as loadPlayer reads it.
-        if (p.hanChe > 6) KatDi = 1;
-        else if (p.hanChe < 6) KatDi = -1;
+        if (p.hanChe > 6) limitSign = 1;
+        else if (p.hanChe < 6) limitSign = -1;
  	    return new PlayerXml
         {
             locX=(int)(p.transform.position.x),
             locA=(int)(p.transform.rotation.eulerAngles.y/5),
             cdCd=p.cdCo,
             id=p.id,
-            udD=KatDi,
+            udD=limitSign,
 
         };
     }
@@ -461,19 +461,19 @@ public class SaveLoad
     }
     /// <summary>
     /// Unlike loadGM, this reads a TextAsset through Resources.Load, so filename is a Resources
-    /// path without an extension, not a disk path. If nothing is found at that path, manZx is null
+    /// path without an extension, not a disk path. If nothing is found at that path, asset is null
     /// and the read throws.
     /// </summary>
     public static GMXml loadGMAll(string filename)
     {
         XmlSerializer serializer = new XmlSerializer(typeof(GMXml));
-        TextAsset manZx=(TextAsset)Resources.Load(filename, typeof(TextAsset));
+        TextAsset asset=(TextAsset)Resources.Load(filename, typeof(TextAsset));
         // The stream is closed by hand rather than in a using block, so it stays open if
         // Deserialize throws.
-        MemoryStream mS = new MemoryStream(manZx.bytes);
-        GMXml gM2=serializer.Deserialize(mS) as GMXml;
-        mS.Close();
-        return gM2;
+        MemoryStream stream = new MemoryStream(asset.bytes);
+        GMXml gm=serializer.Deserialize(stream) as GMXml;
+        stream.Close();
+        return gm;
     }
 
 }
