@@ -652,7 +652,7 @@ public class GameManager : MonoBehaviour
         CreateFloor(stage);
         CreateUser(0);
         user.transform.position = new Vector3(0, 0.5f, -(floorHeight / 2 + 4.5f));
-        serveSign = (1);
+        serveSign = 1;
 
         toDefault();
         CreateBox();
@@ -670,7 +670,7 @@ public class GameManager : MonoBehaviour
     {
         atkKhoiDau();
         taoAtkGachLv();
-        mB = Resources.Load<Texture2D>(("a/" + (mission + 1).ToString()));
+        mB = Resources.Load<Texture2D>("a/" + (mission + 1).ToString());
         yield return new WaitForSeconds(.5f);
         ready = true;
     }
@@ -684,10 +684,10 @@ public class GameManager : MonoBehaviour
         PlayMusic(5);
         CreateFloor(stage);
         CreateBox();
-        serveSign = (1);
+        serveSign = 1;
         pause = true;
         ramNho();
-        mB = Resources.Load<Texture2D>(("a/" + (mission + 1).ToString()));
+        mB = Resources.Load<Texture2D>("a/" + (mission + 1).ToString());
         yield return new WaitForSeconds(2f);
         pause = false; inGame = true;
         Abc[11].SetActive(true);
@@ -1022,31 +1022,31 @@ public class GameManager : MonoBehaviour
     {
         if (id == 1)
         {
-            nameEff[stt] = ("Expand");
+            nameEff[stt] = "Expand";
         }
         else if (id == 2)
         {
-            nameEff[stt] = ("Collapse");
+            nameEff[stt] = "Collapse";
         }
         else if (id == 3)
         {
 
-            nameEff[stt] = ("Ball Slow Down");
+            nameEff[stt] = "Ball Slow Down";
         }
         else if (id == 4)
         {
 
-            nameEff[stt] = ("Ball Speed Up");
+            nameEff[stt] = "Ball Speed Up";
         }
         else if (id == 5)
         {
 
-            nameEff[stt] = ("+1 Life");
+            nameEff[stt] = "+1 Life";
         }
 
         else
         {
-            nameEff[stt] = (" ");
+            nameEff[stt] = " ";
         }
     }
 
@@ -1217,8 +1217,7 @@ public class GameManager : MonoBehaviour
         if (v2.z <= -4.5f && v2.x >= -10f)
         {
             nhapM.color = new Color32(255, 255, 255, 150);
-            Vector3 fc = v2 - v1;
-            float goc = Vector3.Angle(fc, new Vector3(1, 0));
+            float goc = Vector3.Angle(v2 - v1, new Vector3(1, 0));
             if (v2.z <= v1.z && v2.x >= v1.x)
             {
                 goc = Vector3.Angle(v2 - v1, new Vector3(1, 0));
@@ -1239,10 +1238,10 @@ public class GameManager : MonoBehaviour
                 goc = -(180 - Vector3.Angle(v2 - v1, new Vector3(1, 0)));
             }
             nhapO.rotation = Quaternion.Euler(new Vector3(0f, goc, 0f));
-            nhapO.position = ((new Vector3((v2 + v1).x / 2, 0.5f, (v2 + v1).z / 2)));
+            nhapO.position = new Vector3((v2 + v1).x / 2, 0.5f, (v2 + v1).z / 2);
             float ds = Vector3.Distance(v2, v1);
             ds = ds > user.hanChe ? user.hanChe : ds;
-            nhapO.localScale = (new Vector3(ds, 0.5f, 0.5f));
+            nhapO.localScale = new Vector3(ds, 0.5f, 0.5f);
 
         }
         else
@@ -1259,7 +1258,7 @@ public class GameManager : MonoBehaviour
     public void chamDau()
     {
 
-        user.transform.position = (new Vector3(0, 0, -20));
+        user.transform.position = new Vector3(0, 0, -20);
         nhapM.color = new Color32(255, 255, 255, 150);
         nhapO.localScale = new Vector3(0, 0, 0);
 
@@ -1277,8 +1276,7 @@ public class GameManager : MonoBehaviour
         if (v2.z <= -4.5f && v2.x >= -10)
         {
             {
-                Vector3 fc = v2 - v1;
-                float goc = Vector3.Angle(fc, new Vector3(1, 0));
+                float goc = Vector3.Angle(v2 - v1, new Vector3(1, 0));
                 if (v2.z <= v1.z && v2.x >= v1.x)
                 {
                     goc = Vector3.Angle(v2 - v1, new Vector3(1, 0));
@@ -1299,10 +1297,10 @@ public class GameManager : MonoBehaviour
                     goc = -(180 - Vector3.Angle(v2 - v1, new Vector3(1, 0)));
                 }
                 user.transform.rotation = Quaternion.Euler(new Vector3(0f, goc, 0f));
-                user.transform.position = ((new Vector3((v2 + v1).x / 2, 0.5f, (v2 + v1).z / 2)));
+                user.transform.position = new Vector3((v2 + v1).x / 2, 0.5f, (v2 + v1).z / 2);
                 float ds = Vector3.Distance(v2, v1);
                 ds = ds > user.hanChe ? user.hanChe : ds;
-                user.transform.localScale = (new Vector3(ds, 0.5f, 0.5f));
+                user.transform.localScale = new Vector3(ds, 0.5f, 0.5f);
             }
         }
     }
@@ -1438,7 +1436,7 @@ public class GameManager : MonoBehaviour
         yield return new WaitForSeconds(.5f);
         atkKhoiDau();
         taoAtkGachLv();
-        mB = Resources.Load<Texture2D>(("a/" + (mission + 1).ToString()));
+        mB = Resources.Load<Texture2D>("a/" + (mission + 1).ToString());
         yield return new WaitForSeconds(1.2f);
         ready = true;
 
@@ -1873,7 +1871,7 @@ public class GameManager : MonoBehaviour
                     {
                         continue;
                     }
-                    createAGach(j % 4, new Vector3(l, 0.73f, j + 0.5f - ((k) * 1.5f)));
+                    createAGach(j % 4, new Vector3(l, 0.73f, j + 0.5f - k * 1.5f));
 
                 }
 
