@@ -44,7 +44,7 @@ namespace UnityEngine
         public static readonly List<Exception> errors = new List<Exception>();
         public static bool quitRequested;
 
-        public static IEnumerable<GameObject> Objects { get { return objects.Where(o => !o.destroyed); } }
+        public static IEnumerable<GameObject> Objects { get { return objects; } }
 
         public static void SetScreen(int width, int height) { Screen.width = width; Screen.height = height; }
         public static void SetSaveFolder(string path) { Application.persistentDataPath = path; }
